@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class EditModeGrid : MonoBehaviour
+{
+    public EditModeGrid()
+    {
+    }
+
+    void Awake()
+    {
+        // The object may hide itself here and still receive the event to show itself again.
+        GameController.EditModeStateChanged += EditModeStateChanged;
+        gameObject.SetActive(GameController.IsEditMode);
+    }
+
+    void EditModeStateChanged()
+    {
+        gameObject.SetActive(GameController.IsEditMode);
+    }
+}
