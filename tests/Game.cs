@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -10,16 +12,53 @@ using Xunit;
 /// </summary>
 static class Game
 {
-    // The user's path to a fight: the tutorial's starter chest, its two weapons built on the floor.
-    public static readonly string[] ToAFight =
+    // The tutorial's starter chest, opened: its Turret and Crossbow go to the workshop.
+    public static readonly string[] StarterChest =
     {
         "wait 4", "click ChestStarterKitChest", "click ChestPreviewMenu", "wait 1",
-        "click ChestPreviewMenu", "click ChestPreviewMenu", "click StoreButton",
-        "click WorkshopButton", "click Turret", "click BuildButton", "click WeaponsController/Turret",
-        "click MoveButton", "mouse 200 250", "down", "up",
-        "click WorkshopButton", "click Crossbow", "click BuildButton", "click WeaponsController/Crossbow",
-        "click MoveButton", "mouse 520 250", "down", "up", "click DoneButton",
+        "click ChestPreviewMenu", "click ChestPreviewMenu",
     };
+
+    // Debug money and diamonds, then the store's chest: Cannon, Laser, Mine and Springboard.
+    public static readonly string[] StoreChest =
+    {
+        "click WoohoooButton", "click WoohoooButton", "click InAppButton", "click BuyChestButton",
+        "click ChestPreviewMenu", "wait 1", "click ChestPreviewMenu", "click ChestPreviewMenu",
+        "click ChestPreviewMenu", "click ChestPreviewMenu", "click CloseButton",
+    };
+
+    // In edit mode: the weapon from the workshop, built where the pointer drops it.
+    public static string[] Build(string weapon, int x, int y)
+    {
+        return new[]
+        {
+            "click WorkshopButton", "click " + weapon, "click BuildButton", "click WeaponsController/" + weapon,
+            "click MoveButton", "mouse " + x + " " + y, "down", "up",
+        };
+    }
+
+    // The user's path to a fight: the chests' weapons, built on the floor in edit mode, then Play.
+    public static string[] Fight(params string[] weapons)
+    {
+        var commands = new List<string>(StarterChest);
+        if (Array.Exists(weapons, w => w != "Turret" && w != "Crossbow"))
+        {
+            commands.AddRange(StoreChest);
+        }
+        commands.Add("click StoreButton");
+        for (int i = 0; i < weapons.Length; i++)
+        {
+            commands.AddRange(Build(weapons[i], 200 + 160 * i, 250));
+        }
+        commands.Add("click DoneButton");
+        commands.Add("click PlayButton");
+        return commands.ToArray();
+    }
+
+    public static string[] Then(this string[] commands, params string[] more)
+    {
+        return commands.Concat(more).ToArray();
+    }
 
     public static string NewDataDir()
     {
@@ -58,5 +97,21 @@ static class Game
     {
         var matches = Regex.Matches(output, "^\\S*" + Regex.Escape(name) + ": (.*)$", RegexOptions.Multiline);
         return matches.Count == 0 ? null : matches[matches.Count - 1].Groups[1].Value;
+    }
+
+    // The output cut at each look: part 0 comes before the first look, part k starts with look k.
+    public static string[] Looks(string output)
+    {
+        return Regex.Split(output, "(?m)^(?=\\S*HUD/Money: )");
+    }
+
+    public static int Count(string output, string line)
+    {
+        return Regex.Matches(output, "^" + Regex.Escape(line) + "$", RegexOptions.Multiline).Count;
+    }
+
+    public static int Hp(string look)
+    {
+        return int.Parse(Shown(look, "HealthText").Substring(3));
     }
 }

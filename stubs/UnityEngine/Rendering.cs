@@ -93,9 +93,11 @@ namespace UnityEngine
 
         public bool isPlaying { get { return m_Playing; } }
 
+        // Nothing is heard: a played sound prints its clip's name.
         public void Play()
         {
             m_Playing = true;
+            Debug.Log("Sound: " + (clip != null ? clip.name : name));
         }
 
         public void Stop()
