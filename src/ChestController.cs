@@ -70,7 +70,7 @@ public class ChestController : MonoBehaviourSingleton<ChestController>, ILoadGam
         return chest;
     }
 
-    public Chest SpawnChest(Chest.Grade g, bool withAnimation = true)
+    public Chest SpawnChest(Chest.Grade g, bool withAnimation = true, bool isOpen = false)
     {
         // Checked before creating so a full row never instantiates a chest.
         if (GetEmptySpace() == null)
@@ -80,7 +80,7 @@ public class ChestController : MonoBehaviourSingleton<ChestController>, ILoadGam
         }
 
         GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Chest:Spawn:" + g.ToString());
-        var chest = CreateChest(g);
+        var chest = CreateChest(g, isOpen);
         PlaceChest(chest, withAnimation);
         return chest;
     }

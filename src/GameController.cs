@@ -620,7 +620,7 @@ public class GameController : MonoBehaviourSingleton<GameController>, ILoadGameH
     {
         if (Application.isPlaying)
         {
-            MonoBehaviourSingleton<ChestController>.Instance.SpawnChest(Chest.Grade.Level_1, true);
+            MonoBehaviourSingleton<ChestController>.Instance.SpawnChest(Chest.Grade.Level_1, true, true);
         }
     }
 

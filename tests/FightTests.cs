@@ -105,12 +105,7 @@ public class FightTests
     [Fact]
     public void EveryFifthKillInARowDropsAChest()
     {
-        var commands = Game.Fight("Turret", "Crossbow");
-        for (int i = 0; i < 5; i++)
-        {
-            commands = commands.Then("wait 20", "click ContinueButton");
-        }
-        string output = Game.Run(commands);
+        string output = Game.Run(Game.LockedChest());
         Assert.Equal(5, Regex.Matches(output, "RagdollDie ").Count);
         Assert.Equal(1, Game.Count(output, "GameAnalytics design: 5KillsInARow"));
         Assert.Equal(1, Game.Count(output, "GameAnalytics design: Chest:Spawn:Level_1"));

@@ -55,6 +55,17 @@ static class Game
         return commands.ToArray();
     }
 
+    // Five kills in a row drop a locked Level_1 chest; then the game is stopped.
+    public static string[] LockedChest()
+    {
+        var commands = Fight("Turret", "Crossbow");
+        for (int i = 0; i < 5; i++)
+        {
+            commands = commands.Then("wait 20", "click ContinueButton");
+        }
+        return commands.Then("click RestartButton");
+    }
+
     public static string[] Then(this string[] commands, params string[] more)
     {
         return commands.Concat(more).ToArray();

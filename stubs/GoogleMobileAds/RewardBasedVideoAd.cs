@@ -5,13 +5,14 @@ using UnityEngine;
 namespace GoogleMobileAds.Api
 {
     /// <summary>
-    /// LoadAd with a non-empty ad unit id loads at once; Show on a loaded video rewards and
-    /// closes it.
+    /// LoadAd with a non-empty ad unit id loads by the next frame, as the service answers later;
+    /// Show on a loaded video rewards and closes it.
     /// </summary>
     public class RewardBasedVideoAd
     {
         private static readonly RewardBasedVideoAd m_instance = new RewardBasedVideoAd();
         private bool m_isLoaded;
+        private AdLoader m_loader;
 
         private RewardBasedVideoAd()
         {
@@ -34,6 +35,15 @@ namespace GoogleMobileAds.Api
                 OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No ad unit id" });
                 return;
             }
+            if (m_loader == null)
+            {
+                m_loader = new GameObject("RewardBasedVideoAd").AddComponent<AdLoader>();
+            }
+            m_loader.Loading = this;
+        }
+
+        internal void Loaded()
+        {
             m_isLoaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
@@ -53,6 +63,21 @@ namespace GoogleMobileAds.Api
             m_isLoaded = false;
             OnAdRewarded?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    internal class AdLoader : MonoBehaviour
+    {
+        internal RewardBasedVideoAd Loading;
+
+        private void Update()
+        {
+            if (Loading != null)
+            {
+                var ad = Loading;
+                Loading = null;
+                ad.Loaded();
+            }
         }
     }
 
