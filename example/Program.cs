@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using CodeStage.AntiCheat.Detectors;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -22,7 +21,6 @@ public static class Program
         Directory.CreateDirectory(dataDir);
         Application.persistentDataPath = dataDir;
         Engine.LoadScene(GameScene.Build);
-        ObscuredCheatingDetector.StartDetection(GameScene.Cheats.CheatDetected);
         Engine.Frame();
         string line;
         while ((line = Console.ReadLine()) != null)

@@ -491,14 +491,17 @@ public class GameController : MonoBehaviourSingleton<GameController>, ILoadGameH
     }
 
     /// <summary>
-    /// StopGame runs first so the ragdoll is removed and the game paused before values reset.
-    /// Diamonds are left as they are.
+    /// A running game is stopped first so the ragdoll is removed and the game paused before values
+    /// reset; a stopped game already holds its pause. Diamonds are left as they are.
     /// </summary>
     public void ResetGame()
     {
         GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Game:Reseted");
 
-        StopGame();
+        if (IsGameStarted)
+        {
+            StopGame();
+        }
 
         Money = 0;
         Gears = 0;
@@ -643,6 +646,7 @@ public class GameController : MonoBehaviourSingleton<GameController>, ILoadGameH
     {
         // Milliseconds in the timestamp keep rapid captures from sharing a file name.
         string path = Application.persistentDataPath + "/screenshots/" + System.DateTime.Now.ToString("MM-dd_HH-mm-ss-fff") + ".png";
+        System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/screenshots");
         ScreenCapture.CaptureScreenshot(path);
         Debug.Log("Screenshot saved at " + path);
     }

@@ -26,6 +26,7 @@ public class FightRuleTests
         game.SpawnRagdoll();
         DoNotUseCheats.IsCheater = false;
         Assert.Equal(100000000f, game.CurrentRagdoll.MaxHealth);
+        game.RestartLevel();
         game.ResetGame();
     }
 
