@@ -116,7 +116,6 @@ namespace UnityEngine
         public string tag { get; set; }
         public int layer { get; set; }
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_Active; } }
 
         public bool activeInHierarchy
@@ -354,11 +353,7 @@ namespace UnityEngine
         internal int m_WaitFrame;
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
 
