@@ -86,10 +86,16 @@ public class FightRuleTests
     }
 
     [Fact]
-    public void ExplosionPushesBrieflyShakesTheCameraAndReturnsToThePool()
+    public void AnExplosiveShellBlastsAndShakesTheCameraAndItsExplosionIsPooled()
     {
         Scene.Stop();
-        Explosion.Create(new Vector3(1, 1, 0), 2);
+        var ragdoll = Scene.Play();
+        var shell = Object.Instantiate((Bullet)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == "Cannon"), "m_projectilePrefab"));
+        shell.Damage = 6;
+        shell.transform.position = ragdoll.Chest.transform.position;
+        Scene.Run(0.05f);
+        Assert.Equal(ragdoll.MaxHealth - 6, ragdoll.Health);
+        Assert.False(shell.gameObject.activeSelf);
         var explosion = (Explosion)Object.FindObjectsOfType(typeof(Explosion))[0];
         var effector = explosion.GetComponent<PointEffector2D>();
         Assert.True(effector.enabled);
@@ -101,6 +107,7 @@ public class FightRuleTests
         Assert.False(explosion.gameObject.activeSelf);
         Explosion.Create(Vector3.zero, 1);
         Assert.True(explosion.gameObject.activeSelf);
+        Object.Destroy(shell.gameObject);
     }
 
     static Arrow Shoot(Vector3 from, Vector2 velocity)
