@@ -7,7 +7,7 @@ public class ColorExtTests
     [Fact]
     public void ColorToHexWritesRgbWithoutAlpha()
     {
-        Assert.Equal("FF8000", new Color(1f, 0.5f, 0f, 0.2f).ColorToHex());
+        Assert.Equal("FF8000", new Color(1f, 0.5f, 0f).ColorToHex());
     }
 
     [Fact]

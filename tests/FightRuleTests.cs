@@ -63,7 +63,7 @@ public class FightRuleTests
         bullet.DeactiveWhenCollide = false;
         bullet.Damage = 5;
         // Between the chest and the head, touching both.
-        bullet.transform.position = ragdoll.Chest.transform.position + new Vector3(0, 0.47f, 0);
+        bullet.transform.position = new Vector3(0, ragdoll.Chest.transform.position.y + 0.47f, 0);
         Scene.Run(0.1f);
         Assert.Equal(ragdoll.MaxHealth - 5, ragdoll.Health);
         Object.Destroy(bullet.gameObject);
@@ -186,7 +186,7 @@ public class FightRuleTests
         Scene.Stop();
         var ragdoll = Scene.Play();
         var bullet = Object.Instantiate((Bullet)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == "Turret"), "m_projectilePrefab"));
-        bullet.transform.position = ragdoll.Chest.transform.position + new Vector3(1.5f, 0, 0);
+        bullet.transform.position = new Vector3(1.5f, ragdoll.Chest.transform.position.y, 0);
         bullet.Damage = ragdoll.Health + 1;
         Scene.Run(0.1f);
         Assert.Equal(0.1f, Time.timeScale);

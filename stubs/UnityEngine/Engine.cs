@@ -294,7 +294,7 @@ namespace UnityEngine
             }
             if (co.m_Routine.Current is WaitForSeconds wait)
             {
-                co.m_WaitUntil = (float)(s_Time + wait.m_Seconds);
+                co.m_WaitUntil = s_Time + wait.m_Seconds;
                 co.m_WaitFrame = 0;
             }
             else
@@ -557,7 +557,7 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
         public static string persistentDataPath { get; set; } = ".";
-        public static int targetFrameRate { get; set; }
+        public static int targetFrameRate { internal get; set; }
     }
 
     public static class Debug
@@ -667,7 +667,7 @@ namespace UnityEngine
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
-        public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
+        public RenderTexture targetTexture { internal get { return m_TargetTexture; } set { m_TargetTexture = value; } }
 
         public void Render()
         {

@@ -40,7 +40,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_PrevKeys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get { return s_Mouse; } }
-        public static bool multiTouchEnabled { get; set; }
+        public static bool multiTouchEnabled { internal get; set; }
         public static int touchCount { get { return 0; } }
 
         public static Touch GetTouch(int index)

@@ -113,7 +113,7 @@ namespace UnityEngine
         }
 
         public override string name { get { return m_Name; } set { m_Name = value; } }
-        public string tag { get; set; }
+        public string tag { internal get; set; }
         public int layer { get; set; }
         public Transform transform { get { return m_Transform; } }
         public bool activeSelf { get { return m_Active; } }
@@ -208,7 +208,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             var result = new List<T>();
             foreach (var c in m_Components)
@@ -246,13 +246,13 @@ namespace UnityEngine
             return result.FindAll(type.IsInstanceOfType).ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        internal T GetComponentInChildren<T>(bool includeInactive = false)
         {
             var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (var t = m_Transform; t != null; t = t.parent)
             {
@@ -295,7 +295,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-        public string tag { get { return m_GameObject.tag; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
@@ -349,7 +348,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal float m_WaitUntil;
+        internal double m_WaitUntil;
         internal int m_WaitFrame;
     }
 

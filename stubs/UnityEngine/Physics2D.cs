@@ -63,10 +63,10 @@ namespace UnityEngine
         float m_AngularVelocity;
 
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public float angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
+        public float angularVelocity { internal get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
         public float mass { get { return m_Mass; } set { m_Mass = value; } }
         public bool simulated { get { return m_Simulated; } set { m_Simulated = value; } }
-        public RigidbodyType2D bodyType { get { return m_BodyType; } set { m_BodyType = value; } }
+        public RigidbodyType2D bodyType { internal get { return m_BodyType; } set { m_BodyType = value; } }
 
         // Only dynamic bodies respond to forces.
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -140,7 +140,7 @@ namespace UnityEngine
         [SerializeField]
         float m_Radius = 0.5f;
 
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
+        public float radius { internal get { return m_Radius; } set { m_Radius = value; } }
 
         internal override bool IsCircle => true;
 
@@ -160,7 +160,7 @@ namespace UnityEngine
         [SerializeField]
         Vector2 m_Size = Vector2.one;
 
-        public Vector2 size { get { return m_Size; } set { m_Size = value; } }
+        public Vector2 size { internal get { return m_Size; } set { m_Size = value; } }
 
         internal override bool IsCircle => false;
 
@@ -377,7 +377,7 @@ namespace UnityEngine
             foreach (var c in Colliders())
             {
                 float t = Mathf.Abs(d.z) < 1e-9f ? -1f : (c.transform.position.z - o.z) / d.z;
-                Vector3 p = o + d * t;
+                Vector3 p = Vector3.Add(o, d * t);
                 if ((layerMask & LayerBit(c.gameObject)) != 0 && t >= 0f && t <= distance && Contains(c, p))
                 {
                     hits.Add(new RaycastHit2D(c, p, t));
@@ -449,7 +449,7 @@ namespace UnityEngine
                 {
                     Transform t = body.transform;
                     Vector3 step = body.velocity * dt;
-                    moves.Add((t, t.position + step, Quaternion.AngleAxis(body.angularVelocity * dt, Vector3.forward) * t.rotation));
+                    moves.Add((t, Vector3.Add(t.position, step), Quaternion.Multiply(Quaternion.AngleAxis(body.angularVelocity * dt, Vector3.forward), t.rotation)));
                 }
             }
             foreach (var (t, position, rotation) in moves)

@@ -155,9 +155,9 @@ namespace UnityEngine
 
         public struct Burst
         {
-            public int cycleCount { get; set; }
-            public short minCount { get; set; }
-            public short maxCount { get; set; }
+            public int cycleCount { internal get; set; }
+            public short minCount { internal get; set; }
+            public short maxCount { internal get; set; }
         }
 
         public struct MainModule
@@ -169,7 +169,7 @@ namespace UnityEngine
                 m_System = system;
             }
 
-            public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
+            public float duration { internal get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public int maxParticles { get { return m_System.m_MaxParticles; } }
             public float startSpeedMultiplier { set { m_System.m_StartSpeedMultiplier = value; } }
         }

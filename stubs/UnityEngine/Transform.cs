@@ -43,24 +43,24 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-            set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+            get { return m_Parent == null ? m_LocalRotation : Quaternion.Multiply(m_Parent.rotation, m_LocalRotation); }
+            set { m_LocalRotation = m_Parent == null ? value : Quaternion.Multiply(Quaternion.Inverse(m_Parent.rotation), value); }
         }
 
         public Vector3 right
         {
-            get { return rotation * Vector3.right; }
+            get { return Quaternion.Rotate(rotation, Vector3.right); }
         }
 
         internal Vector3 TransformPoint(Vector3 p)
         {
-            return position + rotation * Vector3.Scale(lossyScale, p);
+            return Vector3.Add(position, Quaternion.Rotate(rotation, Vector3.Scale(lossyScale, p)));
         }
 
         internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale;
-            Vector3 local = Quaternion.Inverse(rotation) * (p - position);
+            Vector3 local = Quaternion.Rotate(Quaternion.Inverse(rotation), p - position);
             return new Vector3(Divide(local.x, s.x), Divide(local.y, s.y), Divide(local.z, s.z));
         }
 
@@ -119,19 +119,19 @@ namespace UnityEngine
             Quaternion q = Quaternion.Euler(eulers.x, eulers.y, eulers.z);
             if (relativeTo == Space.Self)
             {
-                m_LocalRotation = m_LocalRotation * q;
+                m_LocalRotation = Quaternion.Multiply(m_LocalRotation, q);
             }
             else
             {
-                rotation = q * rotation;
+                rotation = Quaternion.Multiply(q, rotation);
             }
         }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
+            position = Vector3.Add(point, Quaternion.Rotate(q, position - point));
+            rotation = Quaternion.Multiply(q, rotation);
         }
 
         List<Transform> Siblings
@@ -167,8 +167,8 @@ namespace UnityEngine
         [SerializeField]
         Vector2 m_SizeDelta = new Vector2(100, 100);
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+        public Vector2 anchorMin { internal get { return m_AnchorMin; } set { m_AnchorMin = value; } }
+        public Vector2 anchorMax { internal get { return m_AnchorMax; } set { m_AnchorMax = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 
         // The pivot is the centre, so the anchored position is the local position.

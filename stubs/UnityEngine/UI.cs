@@ -123,7 +123,7 @@ namespace UnityEngine.UI
         Sprite m_Sprite;
 
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Sprite sprite { internal get { return m_Sprite; } set { m_Sprite = value; } }
     }
 
     public class RawImage : Graphic
@@ -186,7 +186,7 @@ namespace UnityEngine.UI
 
         public float minValue
         {
-            get { return m_MinValue; }
+            internal get { return m_MinValue; }
             set
             {
                 m_MinValue = value;
@@ -196,7 +196,7 @@ namespace UnityEngine.UI
 
         public float maxValue
         {
-            get { return m_MaxValue; }
+            internal get { return m_MaxValue; }
             set
             {
                 m_MaxValue = value;
@@ -245,7 +245,7 @@ namespace UnityEngine.UI
         [SerializeField]
         float m_PreferredHeight = -1f;
 
-        public bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
+        public bool ignoreLayout { internal get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
         public float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
         public float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
     }
@@ -255,7 +255,7 @@ namespace UnityEngine.UI
         [SerializeField]
         TextAnchor m_ChildAlignment;
 
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
+        public TextAnchor childAlignment { internal get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
     }
 }
 
@@ -291,7 +291,7 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public Vector2 position { get; set; }
+        public Vector2 position { internal get; set; }
     }
 
     public struct RaycastResult
