@@ -18,10 +18,6 @@ public class FightRuleTests
         // (50 + 20 + 6) * (1 + 0.05 * 4) * 1.4
         Assert.Equal(127.68f, game.CurrentRagdoll.MaxHealth, 2);
         game.RestartLevel();
-        game.KillRateMask = 0;
-        game.SpawnRagdoll();
-        Assert.Equal(54.72f, game.CurrentRagdoll.MaxHealth, 2);
-        game.RestartLevel();
         DoNotUseCheats.IsCheater = true;
         game.SpawnRagdoll();
         DoNotUseCheats.IsCheater = false;

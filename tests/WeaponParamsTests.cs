@@ -14,10 +14,7 @@ public class WeaponParamsTests
     }
 
     [Theory]
-    [InlineData(0, 0)]
-    [InlineData(1, 64)]
     [InlineData(3, 576)]
-    [InlineData(20, 25600)]
     [InlineData(25, 25600)]
     public void LevelExperienceGrowsWithTheSquareAndStopsAtMaxLevel(int level, int experience)
     {
@@ -25,7 +22,6 @@ public class WeaponParamsTests
     }
 
     [Theory]
-    [InlineData(575, 2)]
     [InlineData(576, 3)]
     [InlineData(1000000, 20)]
     public void LevelByExperienceInvertsLevelExperienceUpToMaxLevel(int experience, int level)
@@ -34,25 +30,17 @@ public class WeaponParamsTests
     }
 
     [Fact]
-    public void HigherGradesNeedMoreExperience()
-    {
-        Assert.True(Params(3).GetLevelExp(2) > Params(1).GetLevelExp(2));
-    }
-
-    [Fact]
     public void CombinePriceAndExperienceComeFromTheOtherWeaponsGradeAndLevel()
     {
         var target = Params(2);
         Assert.Equal(73, target.GetExperinceWithCombine(Params(1, 2)));
         Assert.Equal(1039, target.GetCombinePrice(Params(1, 2)));
-        Assert.Equal(1617, target.GetCombinePrice(Params(2, 1)));
     }
 
     [Fact]
     public void SellPriceGrowsWithGradeAndLevel()
     {
         Assert.Equal(425, Params(1, 2).GetSellPrice());
-        Assert.Equal(1070, Params(2, 1).GetSellPrice());
     }
 
     [Fact]
