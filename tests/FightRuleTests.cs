@@ -5,6 +5,12 @@ using Xunit;
 [Collection("Scene")]
 public class FightRuleTests
 {
+    // A new projectile of the weapon's kind, as the weapon would fire it.
+    static T Fired<T>(string weapon) where T : Projectile
+    {
+        return Object.Instantiate((T)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == weapon), "m_projectilePrefab"));
+    }
+
     [Fact]
     public void RagdollHealthFollowsKillsChestsStreakKillRateAndCheating()
     {
@@ -35,7 +41,7 @@ public class FightRuleTests
         Assert.True(GameController.Paused);
         var ragdoll = Scene.Play();
         Assert.True(GameController.IsGameStarted);
-        var bullet = Object.Instantiate((Projectile)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == "Turret"), "m_projectilePrefab"));
+        var bullet = Fired<Projectile>("Turret");
         GameController.Pause();
         GameController.Pause();
         GameController.Unpause();
@@ -55,7 +61,7 @@ public class FightRuleTests
     {
         Scene.Stop();
         var ragdoll = Scene.Play();
-        var bullet = Object.Instantiate((Bullet)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == "Turret"), "m_projectilePrefab"));
+        var bullet = Fired<Bullet>("Turret");
         bullet.DeactiveWhenCollide = false;
         bullet.Damage = 5;
         // Between the chest and the head, touching both.
@@ -86,7 +92,7 @@ public class FightRuleTests
     {
         Scene.Stop();
         var ragdoll = Scene.Play();
-        var shell = Object.Instantiate((Bullet)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == "Cannon"), "m_projectilePrefab"));
+        var shell = Fired<Bullet>("Cannon");
         shell.Damage = 6;
         shell.transform.position = ragdoll.Chest.transform.position;
         Scene.Run(0.05f);
@@ -108,7 +114,7 @@ public class FightRuleTests
 
     static Arrow Shoot(Vector3 from, Vector2 velocity)
     {
-        var arrow = Object.Instantiate((Arrow)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == "Crossbow"), "m_projectilePrefab"));
+        var arrow = Fired<Arrow>("Crossbow");
         arrow.transform.position = from;
         arrow.Rigidbody.velocity = velocity;
         arrow.Damage = 8;
@@ -181,7 +187,7 @@ public class FightRuleTests
     {
         Scene.Stop();
         var ragdoll = Scene.Play();
-        var bullet = Object.Instantiate((Bullet)Scene.Get(Scene.Weapons.AllWeapons.Find(w => w.Name == "Turret"), "m_projectilePrefab"));
+        var bullet = Fired<Bullet>("Turret");
         bullet.transform.position = new Vector3(1.5f, ragdoll.Chest.transform.position.y, 0);
         bullet.Damage = ragdoll.Health + 1;
         Scene.Run(0.1f);
