@@ -29,6 +29,7 @@ public class Arrow : Projectile
 		if (m_borderJoint.enabled)
 		{
 			m_borderJoint.enabled = false;
+			RotateBySpeed = true;
 		}
 		m_passedTime = 0;
 

@@ -37,11 +37,16 @@ public class BackgroundImage : MonoBehaviour
         m_mainCamera.enabled = isCameraEnabled;
     }
 
+    void OnDisable()
+    {
+        Destroy(m_backgroundImage.texture);
+    }
+
     RenderTexture RTImage(Camera cam)
     {
         #region Setup
-        // A new RenderTexture is created on every enable, sized to the camera in pixels with a
-        // 16-bit depth buffer.
+        // A new RenderTexture is created on every enable, and destroyed on disable, sized to the
+        // camera in pixels with a 16-bit depth buffer.
         RenderTexture rt = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 16, RenderTextureFormat.ARGB32);
         cam.targetTexture = rt;
         #endregion

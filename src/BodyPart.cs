@@ -37,9 +37,13 @@ public class BodyPart : MonoBehaviour
         m_ragdoll = GetComponentInParent<Ragdoll>();
 
         CurrentHealth = 100;
-        GameController.PauseStateChanged += PauseStateChanged;
 
         Mesh = GetComponent<MeshFilter>().sharedMesh;
+    }
+
+    private void OnEnable()
+    {
+        GameController.PauseStateChanged += PauseStateChanged;
     }
 
     private void OnDisable()

@@ -7,7 +7,7 @@ public class BodyPartDestroyEffect : MonoBehaviour
 {
     public ParticleSystem Particles;
 
-    private void Awake()
+    private void OnEnable()
     {
         Ragdoll.OnBodypartDestroy += OnBodypartDestroy;
     }

@@ -28,6 +28,11 @@ public class ChestController : MonoBehaviourSingleton<ChestController>, ILoadGam
         GameController.KillsInRowCountChange += KillsInRowCountChange;
     }
 
+    void OnDestroy()
+    {
+        GameController.KillsInRowCountChange -= KillsInRowCountChange;
+    }
+
     private void KillsInRowCountChange()
     {
         // Drops a chest on every fifth kill in a row (5, 10, 15...). The zero check is needed

@@ -20,6 +20,11 @@ public class CoinsParticles : MonoBehaviour
         m_bursts = new ParticleSystem.Burst[m_particleSystem.emission.burstCount];
     }
 
+    void OnDestroy()
+    {
+        GameController.OnMoneyIncome -= OnMoneyChange;
+    }
+
     void OnMoneyChange(int i)
     {
         if (i > 0)

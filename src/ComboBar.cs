@@ -26,6 +26,12 @@ public class ComboBar : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        GameController.OnRestartLevel -= OnRestartLevel;
+        GameController.OnGameStartedStateChanged -= OnGameStartedStateChanged;
+    }
+
     private void OnGameStartedStateChanged()
     {
         if (GameController.IsGameStarted)

@@ -65,6 +65,12 @@ public class ComboCounter : MonoBehaviourSingleton<ComboCounter>, ILoadGameHandl
             OnRagdollDamage(f);
         };
     }
+
+    void OnDestroy()
+    {
+        GameController.OnRestartLevel -= EndCombo;
+        SaveGameSystem.OnSaveGame -= OnSaveGame;
+    }
     
     private void OnSaveGame()
     {

@@ -13,10 +13,15 @@ public class DiamondsParticles : MonoBehaviour
 
     public void Awake()
     {
-        // The handler stays subscribed for the life of the app, since nothing unsubscribes it.
+        // The handler stays subscribed until this component is destroyed.
         GameController.OnDiamondsIncome += OnDiamondsCountChange;
         m_particleSystem = GetComponent<ParticleSystem>();
         m_bursts = new ParticleSystem.Burst[m_particleSystem.emission.burstCount];
+    }
+
+    void OnDestroy()
+    {
+        GameController.OnDiamondsIncome -= OnDiamondsCountChange;
     }
 
     void OnDiamondsCountChange(int i)

@@ -18,6 +18,11 @@ public class EditModeButtons : MonoBehaviour
         EditModeStateChanged();
     }
 
+    void OnDestroy()
+    {
+        GameController.EditModeStateChanged -= EditModeStateChanged;
+    }
+
     void EditModeStateChanged()
     {
         gameObject.SetActive(GameController.IsEditMode);

@@ -13,6 +13,11 @@ public class EditModeGrid : MonoBehaviour
         gameObject.SetActive(GameController.IsEditMode);
     }
 
+    void OnDestroy()
+    {
+        GameController.EditModeStateChanged -= EditModeStateChanged;
+    }
+
     void EditModeStateChanged()
     {
         gameObject.SetActive(GameController.IsEditMode);

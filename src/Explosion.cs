@@ -74,9 +74,9 @@ public class Explosion : MonoBehaviour
 		var explosion = m_pool.Find(a => !a.gameObject.activeSelf);
 		if (explosion == null)
 		{
-			// Once the pool has an entry, new instances are cloned from its first element instead
-			// of loaded from Resources.
-			Explosion explosionPrefab = m_pool.Count > 0 ? m_pool[0] : Resources.Load("Prefabs/ExplosionPrefab", typeof(Explosion)) as Explosion;
+			// New instances are always cloned from the prefab, whose effector still holds the default
+			// force; a pooled one holds the force of its last explosion.
+			Explosion explosionPrefab = Resources.Load("Prefabs/ExplosionPrefab", typeof(Explosion)) as Explosion;
 			explosion = Instantiate(explosionPrefab);
 			m_pool.Add(explosion);
 		}

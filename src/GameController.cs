@@ -259,6 +259,12 @@ public class GameController : MonoBehaviourSingleton<GameController>, ILoadGameH
         Ragdoll.OnRagdollDie += OnRagdollDie;
     }
 
+    void OnDestroy()
+    {
+        PauseStateChanged -= OnPauseStateChanged;
+        Ragdoll.OnRagdollDie -= OnRagdollDie;
+    }
+
     /// <summary>
     /// Each death shifts a 1 into the kill-rate history and extends the streak. StopGame resets the
     /// streak.

@@ -17,6 +17,11 @@ public class GearsParticles : MonoBehaviour
         m_bursts = new ParticleSystem.Burst[m_particleSystem.emission.burstCount];
     }
 
+    void OnDestroy()
+    {
+        GameController.OnGearsCountChange -= OnGearsCountChange;
+    }
+
     /// <summary>
     /// Only the total is used; one burst cycle per gear, with no cap.
     /// </summary>

@@ -30,6 +30,16 @@ public class HUD : MonoBehaviour
         Diamonds.color = InGameTextColor;
     }
 
+    void OnDestroy()
+    {
+        GameController.OnMoneyChange -= OnMoneyChange;
+        GameController.OnGearsCountChange -= OnGearsCountChange;
+        GameController.OnDiamondsCountChange -= OnDiamondsCountChange;
+        GameController.OnGameStartedStateChanged -= OnGameStartedStateChanged;
+        MenuController.OnMenuOpen -= OnMenuOpen;
+        MenuController.OnMenusClosed -= OnMenusClosed;
+    }
+
     void OnMenusClosed()
     {
         Money.color = InGameTextColor;

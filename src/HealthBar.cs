@@ -20,6 +20,14 @@ public class HealthBar : MonoBehaviour
         IsGameStartedStateChanged();
     }
 
+    void OnDestroy()
+    {
+        Ragdoll.OnRagdollDamage -= OnRagdollDamage;
+        Ragdoll.OnRagdollSpawn -= OnRagdollSpawn;
+        GameController.OnRestartLevel -= OnRestartLevel;
+        GameController.OnGameStartedStateChanged -= IsGameStartedStateChanged;
+    }
+
     void IsGameStartedStateChanged()
     {
         gameObject.SetActive(GameController.IsGameStarted);

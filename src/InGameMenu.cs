@@ -24,6 +24,14 @@ public class InGameMenu : MonoBehaviour {
         m_weaponController = MonoBehaviourSingleton<WeaponsController>.Instance;
     }
 
+    void OnDestroy()
+    {
+        GameController.OnGameStartedStateChanged -= OnGameStartedStateChanged;
+        MenuController.OnMenuOpen -= OnMenuOpen;
+        MenuController.OnMenusClosed -= OnMenusClosed;
+        GameController.EditModeStateChanged -= EditModeStateChanged;
+    }
+
     void EditModeStateChanged()
     {
         ShowHide();

@@ -14,6 +14,12 @@ public class KillsInRow : MonoBehaviour
         OnGameStartedStateChanged();
     }
 
+    void OnDestroy()
+    {
+        GameController.KillsInRowCountChange -= KillsInRowCountChange;
+        GameController.OnGameStartedStateChanged -= OnGameStartedStateChanged;
+    }
+
     private void OnGameStartedStateChanged()
     {
         gameObject.SetActive(GameController.IsGameStarted);

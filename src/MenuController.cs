@@ -8,6 +8,7 @@ public class MenuController : MonoBehaviourSingleton<MenuController>, IResetGame
 {
     private List<MenuBehaviour> m_allMenus = new List<MenuBehaviour>();
     private Stack<MenuBehaviour> m_menusStack = new Stack<MenuBehaviour>();
+    private Stack<bool> m_closeButtonStack = new Stack<bool>();
 
     public Transform MenusParent;
     public Transform FooterUIParent;
@@ -106,6 +107,7 @@ public class MenuController : MonoBehaviourSingleton<MenuController>, IResetGame
         }
         
         m_menusStack.Push(menu);
+        m_closeButtonStack.Push(showCloseButton);
         menu.gameObject.SetActive(true);
         GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>().enabled = false;
 
@@ -122,8 +124,9 @@ public class MenuController : MonoBehaviourSingleton<MenuController>, IResetGame
         if (m_menusStack.Count > 0)
         {
             MenuBehaviour menu = m_menusStack.Pop();
+            m_closeButtonStack.Pop();
             menu.gameObject.SetActive(false);
-            CloseButton.gameObject.SetActive(true);
+            CloseButton.gameObject.SetActive(m_closeButtonStack.Count == 0 || m_closeButtonStack.Peek());
             MonoBehaviourSingleton<AudioController>.Instance.PlaySound("MenuOpen");
             if (m_menusStack.Count == 0)
             {

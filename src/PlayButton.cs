@@ -18,6 +18,11 @@ public class PlayButton : MonoBehaviour
         PauseStateChanged();
 	}
 
+    void OnDestroy()
+    {
+        GameController.PauseStateChanged -= PauseStateChanged;
+    }
+
     void OnClick()
     {
         if (GameController.Paused)

@@ -52,6 +52,11 @@ public class Ragdoll : MonoBehaviour
         OnBodypartDestroy += BodyPartDestroy;
     }
 
+    private void OnDestroy()
+    {
+        OnBodypartDestroy -= BodyPartDestroy;
+    }
+
     private void BodyPartDestroy(BodyPart part)
     {
         if (BodyParts.Contains(part))

@@ -13,6 +13,12 @@ public class RagdollBlood : MonoBehaviour
         Ragdoll.OnRagdollDie += OnRagdollDie;
     }
 
+    void OnDestroy()
+    {
+        Ragdoll.OnRagdollDamage -= OnRagdollDamage;
+        Ragdoll.OnRagdollDie -= OnRagdollDie;
+    }
+
     private void OnRagdollDie(Ragdoll ragdoll)
     {
         m_bloodPS.transform.position = ragdoll.Chest.transform.position;

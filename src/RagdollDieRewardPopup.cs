@@ -51,6 +51,11 @@ public class RagdollDieRewardPopup : MonoBehaviour
         GotStarterDiamonds = ObscuredPrefs.GetBool("StarterDiamonds");
     }
 
+    void OnDestroy()
+    {
+        Ragdoll.OnRagdollDie -= OnRagdollDie;
+    }
+
     void GiveReward()
     {
         MonoBehaviourSingleton<GameController>.Instance.AddMoney(m_money + m_comboMoney);

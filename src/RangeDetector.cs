@@ -74,9 +74,9 @@ public class RangeDetector : MonoBehaviour
 	{
 		// Drops bodies that have moved off the ragdoll layer since they entered, and reports them
 		// as lost.
-		for (int i = 0; i < m_targetedObjects.Count; i++)
+		for (int i = m_targetedObjects.Count - 1; i >= 0; i--)
 		{
-			Rigidbody2D r = m_targetedObjects[0];
+			Rigidbody2D r = m_targetedObjects[i];
 			if (r != null && r.gameObject.layer != LayerMask.NameToLayer(RagdollLayer))
 			{
 				m_targetedObjects.Remove(r);

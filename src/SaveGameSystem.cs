@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Saves go to five rotating files, newest in slot 1; loading falls back to older slots when a
-/// newer one is missing or fails the hash check.
+/// newer one is missing, can't be read or fails the hash check.
 /// </summary>
 public class SaveGameSystem
 {
@@ -77,12 +77,11 @@ public class SaveGameSystem
             catch (Exception ex)
             {
                 Debug.LogWarning("Can't load save file (" + fileNumber + ")   " + ex.ToString());
-                // A parse or read failure is rethrown, so a corrupt file stops the fallback
-                // instead of moving on to older slots.
-                throw;
+                // A parse or read failure moves on to older slots, as a hash mismatch does.
+                saveData = null;
             }
         }
-        // A missing file or a hash mismatch moves on to the next older slot.
+        // A missing, unreadable or altered file moves on to the next older slot.
         return saveData ?? LoadSaveDataFromFile(fileNumber + 1);
     }
 

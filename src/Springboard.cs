@@ -47,7 +47,7 @@ public class Springboard : Weapon
 		body.AddForce(Vector2.up * 1000f * Params.GetParameter(ParameterType.Force), ForceMode2D.Impulse);
 		MonoBehaviourSingleton<AudioController>.Instance.PlaySound("SpringboardShot");
 
-		if (m_currentUseCount == Params.GetParameter(ParameterType.UseCount))
+		if (m_currentUseCount >= Params.GetParameter(ParameterType.UseCount))
 			SetDisabledColor();
 	}
 

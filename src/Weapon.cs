@@ -202,7 +202,7 @@ public class Weapon : MonoBehaviour
 		foreach (MeshRenderer mr in m_renderers)
 		{
 			// Every slot of every renderer gets the same material, keeping the slot count.
-			Material[] materials = new Material[mr.materials.Length];
+			Material[] materials = new Material[mr.sharedMaterials.Length];
 			for (int i = 0; i < materials.Length; i++)
 			{
 				materials[i] = mat;

@@ -36,6 +36,12 @@ public class WeaponWorkshopBuildButton : MonoBehaviour {
     }
 
 
+    void OnDestroy()
+    {
+        WeaponWorkshopElement.OnWeaponSelect -= OnWeaponSelect;
+        WeaponWorkshopElement.OnWeaponUnselect -= OnWeaponUnselect;
+    }
+
     public void OnEnable()
     {
         if(WeaponWorkshopElement.SelectedElement != null)

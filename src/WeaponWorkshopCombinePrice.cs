@@ -16,6 +16,12 @@ public class WeaponWorkshopCombinePrice : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        WeaponWorkshopElement.OnDragWeapon -= OnDragWeapon;
+        WeaponWorkshopElement.OnEndDragWeapon -= OnEndDragWeapon;
+    }
+
     void OnDragWeapon(WeaponWorkshopElement element, Vector3 vector3)
     {
         // Only the first drag frame fills in the text, so the price is worked out once per drag.

@@ -14,6 +14,13 @@ public class WeaponWorkshopDragHighlight : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        WeaponWorkshopElement.OnBeginDragWeapon -= OnBeginDragWeapon;
+        WeaponWorkshopElement.OnEndDragWeapon -= OnEndDragWeapon;
+        WeaponWorkshopElement.OnDragWeapon -= OnDragWeapon;
+    }
+
     void OnDragWeapon(WeaponWorkshopElement weaponWorkshopElement, Vector3 vector3)
     {
         // Keeps its own depth and copies only x and y, so the marker stays in its own layer.

@@ -129,7 +129,7 @@ public class WeaponWorkshopElement : MonoBehaviour, IPointerClickHandler, IPoint
                 }
             }
 
-            if (Mathf.Abs(m_mouseDistance) > 5f)
+            if (!m_drag && Mathf.Abs(m_mouseDistance) > 5f)
             {
                 BeginDrag();
                 // Moving the element forward to -600 keeps it drawn in front of the list while it

@@ -52,6 +52,13 @@ public class WeaponWorkshopMenu : MenuBehaviour, ILoadGameHandler, IResetGameHan
         WeaponWorkshopElement.OnWeaponUnselect += UnselectWeapon;
     }
 
+    void OnDestroy()
+    {
+        WeaponWorkshopElement.OnBeginDragWeapon -= BeginDragWeapon;
+        WeaponWorkshopElement.OnEndDragWeapon -= EndDragWeapon;
+        WeaponWorkshopElement.OnWeaponUnselect -= UnselectWeapon;
+    }
+
     public void Start()
     {
         m_fader.gameObject.SetActive(false);

@@ -48,6 +48,15 @@ public class WeaponWorkshopSelectedWeaponPreview : MonoBehaviour {
         WeaponPreviewOutline.gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        WeaponWorkshopElement.OnBeginDragWeapon -= OnBeginDragWeapon;
+        WeaponWorkshopElement.OnDragWeapon -= OnDragWeapon;
+        WeaponWorkshopElement.OnEndDragWeapon -= OnEndDragWeapon;
+        WeaponWorkshopElement.OnWeaponSelect -= OnWeaponSelect;
+        WeaponWorkshopElement.OnWeaponUnselect -= OnWeaponUnselect;
+    }
+
     void OnWeaponSelect(WeaponWorkshopElement weaponWorkshopElement)
     {
         ((RectTransform)WeaponWorkshopElement.SelectedElement.transform).anchorMin = Vector2.zero;

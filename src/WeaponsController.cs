@@ -479,6 +479,7 @@ public class WeaponsController : MonoBehaviourSingleton<WeaponsController>, ILoa
         foreach (var weaponData in data.BuildedWeapons)
         {
             var weapon = Create(weaponData.Name, weaponData.Params);
+            if (weapon == null) continue;
             weapon.transform.SetParent(transform, false);
             weapon.Builded = true;
             weapon.transform.position = weaponData.Position;

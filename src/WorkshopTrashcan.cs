@@ -22,6 +22,13 @@ public class WorkshopTrashcan : MonoBehaviour
 		WeaponWorkshopElement.OnEndDragWeapon += OnEndDragWeapon;
 	}
 
+	private void OnDestroy()
+	{
+		WeaponWorkshopElement.OnDragWeapon -= OnDragWeapon;
+		WeaponWorkshopElement.OnBeginDragWeapon -= OnBeginDragWeapon;
+		WeaponWorkshopElement.OnEndDragWeapon -= OnEndDragWeapon;
+	}
+
 	private void Start()
 	{
 		m_sellPriceTransform.gameObject.SetActive(false);

@@ -18,6 +18,11 @@ public class iAPChest : MonoBehaviour
         GameController.OnDiamondsCountChange += OnDiamondsCountChange;
     }
 
+    void OnDestroy()
+    {
+        GameController.OnDiamondsCountChange -= OnDiamondsCountChange;
+    }
+
     void OnDiamondsCountChange(int i)
     {
         m_btn.interactable = MonoBehaviourSingleton<GameController>.Instance.Diamonds >= DiamondsAmount;

@@ -10,6 +10,11 @@ public class iAPMenu : MenuBehaviour
 	    UM_InAppPurchaseManager.Client.OnPurchaseFinished += ClientOnOnPurchaseFinished;
 	}
 
+    void OnDestroy()
+    {
+        UM_InAppPurchaseManager.Client.OnPurchaseFinished -= ClientOnOnPurchaseFinished;
+    }
+
     void ClientOnOnPurchaseFinished(UM_PurchaseResult umPurchaseResult)
     {
         if (umPurchaseResult.isSuccess)

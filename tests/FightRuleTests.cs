@@ -102,6 +102,10 @@ public class FightRuleTests
         var effector = explosion.GetComponent<PointEffector2D>();
         Assert.True(effector.enabled);
         Assert.Equal(20f, effector.forceMagnitude);
+        // The pooled one is busy, so a new one is made, pushing with the prefab's force times 3.
+        Explosion.Create(Vector3.zero, 3);
+        var second = (Explosion)System.Array.Find(Object.FindObjectsOfType(typeof(Explosion)), e => e != explosion);
+        Assert.Equal(30f, second.GetComponent<PointEffector2D>().forceMagnitude);
         Assert.True(MonoBehaviourSingleton<CamShakeSimple>.Instance.Shaking);
         Scene.Run(0.3f);
         Assert.False(effector.enabled);
@@ -140,9 +144,39 @@ public class FightRuleTests
         Scene.Run(2);
         Assert.False(wall.gameObject.activeSelf);
         Assert.False(fast.gameObject.activeSelf);
+        // Reused from the pool, a wall arrow turns with its flight again.
+        wall.gameObject.SetActive(true);
+        Assert.True(wall.RotateBySpeed);
         Object.Destroy(slow.gameObject);
         Object.Destroy(fast.gameObject);
         Object.Destroy(wall.gameObject);
+    }
+
+    static Rigidbody2D Body(RangeDetector range)
+    {
+        var body = new GameObject("Body", typeof(Rigidbody2D), typeof(CircleCollider2D));
+        body.layer = LayerMask.NameToLayer(range.RagdollLayer);
+        body.transform.position = new Vector3(100, 100, 0);
+        range.OnTriggerEnter2D(body.GetComponent<Collider2D>());
+        return body.GetComponent<Rigidbody2D>();
+    }
+
+    [Fact]
+    public void ARangeLetsGoOfEachBodyThatLeavesTheRagdollLayer()
+    {
+        var range = new GameObject("Range").AddComponent<RangeDetector>();
+        var lost = new System.Collections.Generic.List<Rigidbody2D>();
+        range.OnRangeTriggerEnter = b => { };
+        range.OnRangeTriggerExit = lost.Add;
+        var first = Body(range);
+        var second = Body(range);
+        second.gameObject.layer = LayerMask.NameToLayer("Ragdoll_unconnected");
+        range.Update();
+        Assert.Equal(new[] { second }, lost);
+        Assert.Equal(first, range.CurrentTarget);
+        Object.Destroy(range.gameObject);
+        Object.Destroy(first.gameObject);
+        Object.Destroy(second.gameObject);
     }
 
     [Fact]

@@ -83,7 +83,7 @@ public class GameDataRuleTests
         backdrop.texture = null;
         var chest = MonoBehaviourSingleton<ChestController>.Instance.CreateChest(Chest.Grade.Level_1);
         MenuController.Open<ChestPreviewMenu>().PreviewChest(chest);
-        Assert.IsType<RenderTexture>(backdrop.texture);
+        var snapshot = Assert.IsType<RenderTexture>(backdrop.texture);
         Assert.Null(Camera.main);
         var panel = Resources.FindObjectsOfTypeAll<AutorotateObject>()[0].transform;
         float turn = panel.rotation.eulerAngles.y;
@@ -91,6 +91,9 @@ public class GameDataRuleTests
         Assert.Equal(30f, (panel.rotation.eulerAngles.y - turn + 360) % 360, 0);
         MenuController.CloseAll();
         Assert.NotNull(Camera.main);
+        Scene.Run(0.05f);
+        // The snapshot goes with the menu; the next one takes a new one.
+        Assert.True(snapshot == null);
         MonoBehaviourSingleton<ChestController>.Instance.OnGameReset();
     }
 
@@ -136,6 +139,8 @@ public class GameDataRuleTests
             Assert.Equal(6, SaveGameSystem.LoadSaveDataFromFile().Money);
             File.Delete(Path.Combine(Application.persistentDataPath, "save_data_1.sd"));
             Assert.Equal(5, SaveGameSystem.LoadSaveDataFromFile().Money);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "save_data_2.sd"), "{\"Money\":");
+            Assert.Equal(4, SaveGameSystem.LoadSaveDataFromFile().Money);
             var older = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "save_data_3.sd")));
             Assert.True(SaveGameSystem.CheckHash(older));
             older["Money"] = 100;
@@ -146,6 +151,44 @@ public class GameDataRuleTests
             Application.persistentDataPath = data;
             Scene.Game.Money = 0;
         }
+    }
+
+    [Fact]
+    public void ALoadSkipsABuiltWeaponThatNoPrototypeHas()
+    {
+        Scene.Stop();
+        var turret = Scene.Place<BulletWeapon>("Turret", 0, -4.5f, 90);
+        var gone = turret.GetSaveData();
+        gone.Name = "Removed";
+        var data = new GameSaveData();
+        data.BuildedWeapons.Add(gone);
+        data.BuildedWeapons.Add(turret.GetSaveData());
+        UnityEngine.Object.Destroy(turret.gameObject);
+        Scene.Run(0.05f);
+        Scene.Weapons.OnLoad(data);
+        Assert.Equal("Turret", Assert.Single(Scene.Weapons.GetBuildedWeapons()).name);
+    }
+
+    static bool Listens(Delegate handlers, object target)
+    {
+        return Array.Exists(handlers.GetInvocationList(), h => ReferenceEquals(h.Target, target));
+    }
+
+    [Fact]
+    public void DestroyedHudPartsLeaveTheGameEvents()
+    {
+        var coins = UnityEngine.Object.Instantiate(Resources.FindObjectsOfTypeAll<CoinsParticles>()[0]);
+        var play = UnityEngine.Object.Instantiate(Resources.FindObjectsOfTypeAll<PlayButton>()[0]);
+        var build = UnityEngine.Object.Instantiate(Resources.FindObjectsOfTypeAll<WeaponWorkshopBuildButton>()[0]);
+        build.gameObject.SetActive(true);
+        Assert.True(Listens(GameController.OnMoneyIncome, coins) && Listens(GameController.PauseStateChanged, play));
+        Assert.True(Listens(WeaponWorkshopElement.OnWeaponSelect, build) && Listens(WeaponWorkshopElement.OnWeaponUnselect, build));
+        UnityEngine.Object.Destroy(coins.gameObject);
+        UnityEngine.Object.Destroy(play.gameObject);
+        UnityEngine.Object.Destroy(build.gameObject);
+        Scene.Run(0.05f);
+        Assert.False(Listens(GameController.OnMoneyIncome, coins) || Listens(GameController.PauseStateChanged, play));
+        Assert.False(Listens(WeaponWorkshopElement.OnWeaponSelect, build) || Listens(WeaponWorkshopElement.OnWeaponUnselect, build));
     }
 
     [Fact]
