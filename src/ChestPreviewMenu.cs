@@ -162,9 +162,9 @@ public class ChestPreviewMenu : MenuBehaviour, IPointerClickHandler
             m_currentChest.ItemsCount--;
             // Ordered by rising chance, the rarest grade is rolled first; if every roll fails,
             // grade 1 is used.
-            var ary = m_currentChest.Chances.OrderBy(x => x.Chance);
+            var orderedChances = m_currentChest.Chances.OrderBy(x => x.Chance);
             var grade = 1;
-            foreach(var item in ary)
+            foreach(var item in orderedChances)
             {
                 if (UnityEngine.Random.value <= item.Chance)
                 {

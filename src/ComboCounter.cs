@@ -25,8 +25,8 @@ public class ComboCounter : MonoBehaviourSingleton<ComboCounter>, ILoadGameHandl
         set
         {
             // The change event fires only when the value actually differs.
-            bool playParicle = value != m_bestCombo;
-            if (playParicle)
+            bool changed = value != m_bestCombo;
+            if (changed)
             {
                 m_bestCombo = value;
                 if (BestComboValueChanged != null)

@@ -86,11 +86,11 @@ public class GameController : MonoBehaviourSingleton<GameController>, ILoadGameH
         private set
         {
             // True only when the value actually changes, so the event fires only on a real change.
-            bool oldState = m_gameStarted != value;
+            bool changed = m_gameStarted != value;
 
             m_gameStarted = value;
 
-            if (oldState && OnGameStartedStateChanged != null)
+            if (changed && OnGameStartedStateChanged != null)
             {
                 OnGameStartedStateChanged();
             }
@@ -105,11 +105,11 @@ public class GameController : MonoBehaviourSingleton<GameController>, ILoadGameH
         }
         private set
         {
-            bool oldState = m_editMode != value;
+            bool changed = m_editMode != value;
 
             m_editMode = value;
 
-            if (oldState && EditModeStateChanged != null)
+            if (changed && EditModeStateChanged != null)
             {
                 EditModeStateChanged();
             }

@@ -91,19 +91,19 @@ public class RangeDetector : MonoBehaviour
 	/// </summary>
 	public Rigidbody2D GetNearest()
 	{
-		Rigidbody2D rigidbody2D = null;
+		Rigidbody2D nearest = null;
 		foreach (Rigidbody2D rb in m_targetedObjects)
 		{
-			if (rigidbody2D == null)
+			if (nearest == null)
 			{
-				rigidbody2D = rb;
+				nearest = rb;
 				continue;
 			}
-			float d1 = Vector3.Distance(rigidbody2D.transform.position, this.transform.position);
+			float d1 = Vector3.Distance(nearest.transform.position, this.transform.position);
 			float d2 = Vector3.Distance(rb.transform.position, this.transform.position);
 			if (d2 < d1)
-				rigidbody2D = rb;
+				nearest = rb;
 		}
-		return rigidbody2D;
+		return nearest;
 	}
 }

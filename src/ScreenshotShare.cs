@@ -23,12 +23,12 @@ public class ScreenshotShare : MonoBehaviour
         RenderTexture currentRT = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 16, RenderTextureFormat.ARGB32);
         cam.targetTexture = currentRT;
 
-        PostProcessingBehaviour temp =
+        PostProcessingBehaviour postProcessing =
             cam.gameObject.AddComponent(typeof(PostProcessingBehaviour)) as PostProcessingBehaviour;
-        temp.profile = Effects;
+        postProcessing.profile = Effects;
 
         cam.Render();
-        Destroy(temp);
+        Destroy(postProcessing);
         cam.targetTexture = null;
         return currentRT;
     }

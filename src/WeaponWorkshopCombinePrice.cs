@@ -22,7 +22,7 @@ public class WeaponWorkshopCombinePrice : MonoBehaviour {
         WeaponWorkshopElement.OnEndDragWeapon -= OnEndDragWeapon;
     }
 
-    void OnDragWeapon(WeaponWorkshopElement element, Vector3 vector3)
+    void OnDragWeapon(WeaponWorkshopElement element, Vector3 position)
     {
         // Only the first drag frame fills in the text, so the price is worked out once per drag.
         // With no selection it stays hidden.

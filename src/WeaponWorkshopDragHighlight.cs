@@ -21,10 +21,10 @@ public class WeaponWorkshopDragHighlight : MonoBehaviour {
         WeaponWorkshopElement.OnDragWeapon -= OnDragWeapon;
     }
 
-    void OnDragWeapon(WeaponWorkshopElement weaponWorkshopElement, Vector3 vector3)
+    void OnDragWeapon(WeaponWorkshopElement weaponWorkshopElement, Vector3 position)
     {
         // Keeps its own depth and copies only x and y, so the marker stays in its own layer.
-        transform.position = new Vector3(vector3.x, vector3.y, transform.position.z);
+        transform.position = new Vector3(position.x, position.y, transform.position.z);
     }
 
     void OnEndDragWeapon(WeaponWorkshopElement weaponWorkshopElement)

@@ -95,8 +95,8 @@ public class WeaponWorkshopElement : MonoBehaviour, IPointerClickHandler, IPoint
             component.gameObject.layer = LayerMask.NameToLayer("UI");
         }
 
-        var l = GetComponent<CanvasElement3D>();
-        l.parentTransform = Weapon.transform;
+        var canvasElement = GetComponent<CanvasElement3D>();
+        canvasElement.parentTransform = Weapon.transform;
 
         Weapon.transform.SetParent(transform, false);
         Weapon.transform.localPosition = Vector3.zero;

@@ -150,7 +150,7 @@ public class WeaponWorkshopSelectedWeaponPreview : MonoBehaviour {
         }
     }
 
-    void OnDragWeapon(WeaponWorkshopElement element, Vector3 vector3)
+    void OnDragWeapon(WeaponWorkshopElement element, Vector3 position)
     {
 
         // MouseOver is set from outside this class. The outline and the merge preview switch only

@@ -40,7 +40,7 @@ public class WorkshopTrashcan : MonoBehaviour
 		m_sellPriceText.text = $"SELL {weaponWorkshopElement.Weapon.Params.GetSellPrice()}";
 	}
 
-	private void OnEndDragWeapon(WeaponWorkshopElement obj)
+	private void OnEndDragWeapon(WeaponWorkshopElement element)
 	{
 		m_animator.SetBool("MouseOver", false);
 		m_sellPriceTransform.gameObject.SetActive(false);
@@ -50,9 +50,9 @@ public class WorkshopTrashcan : MonoBehaviour
 		if (CheckIsMouseOver())
 		{
 			m_animator.SetTrigger("WeaponSold");
-			MonoBehaviourSingleton<GameController>.Instance.AddMoney(obj.Weapon.Params.GetSellPrice());
-			GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Weapon:Sold:" + obj.Weapon.Name);
-			Destroy(obj.gameObject);
+			MonoBehaviourSingleton<GameController>.Instance.AddMoney(element.Weapon.Params.GetSellPrice());
+			GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Weapon:Sold:" + element.Weapon.Name);
+			Destroy(element.gameObject);
 		}
 	}
 
@@ -74,7 +74,7 @@ public class WorkshopTrashcan : MonoBehaviour
 		return false;
 	}
 
-    private void OnDragWeapon(WeaponWorkshopElement arg1, Vector3 arg2)
+    private void OnDragWeapon(WeaponWorkshopElement element, Vector3 position)
     {
 		if (m_animator != null)
 		{

@@ -39,11 +39,11 @@ public class CamShakeSimple : MonoBehaviourSingleton<CamShakeSimple> {
             if (timeLeft > 0)
             {
                 // The offset range is -amt to +2amt, so the shake leans toward positive x and y.
-                float shakeXAmount = Random.value * shakeAmt * 3 - shakeAmt;
-                NextPos.y = originalCameraPosition.y + shakeXAmount;
-
                 float shakeYAmount = Random.value * shakeAmt * 3 - shakeAmt;
-                NextPos.x = originalCameraPosition.x + shakeYAmount;
+                NextPos.y = originalCameraPosition.y + shakeYAmount;
+
+                float shakeXAmount = Random.value * shakeAmt * 3 - shakeAmt;
+                NextPos.x = originalCameraPosition.x + shakeXAmount;
 
                 timeLeft -= Time.fixedDeltaTime;
             }
