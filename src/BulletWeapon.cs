@@ -58,8 +58,7 @@ public class BulletWeapon : RangedWeapon
 			{
 				p2 = Range.CurrentTarget.transform.position;
 			}
-			// Radians to degrees (180/π).
-			float angle = Mathf.Atan2(p2.y - p1.y, p2.x - p1.x) * 57.29578f;
+			float angle = Mathf.Atan2(p2.y - p1.y, p2.x - p1.x) * Mathf.Rad2Deg;
 			return angle;
 		}
 		return 0;

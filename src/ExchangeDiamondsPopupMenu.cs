@@ -26,7 +26,7 @@ public class ExchangeDiamondsPopupMenu : MenuBehaviour
         m_onClose = OnClose;
         m_moneyAmount = MoneyAmount;
         // One diamond per started 1500 money, so 1501 costs 2.
-        m_diamondsAmount = Mathf.CeilToInt((float)m_moneyAmount / 1500);
+        m_diamondsAmount = Mathf.CeilToInt(m_moneyAmount / GameController.DiamondsToMoneyExchangeRate);
         // This format prints 0 as an empty string.
         m_moneyText.text = string.Format("{0:#;-#}", m_moneyAmount);
         m_diamondsText.text = string.Format("{0:#;-#}", m_diamondsAmount);

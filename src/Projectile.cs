@@ -90,8 +90,8 @@ public class Projectile : MonoBehaviour
 		if (RotateBySpeed)
 		{
 			Vector2 v = Rigidbody.velocity;
-			// 57.29578 turns radians into degrees, so a velocity of (0, 1) faces 90 degrees.
-			float angle = Mathf.Atan2(v.y, v.x) * 57.29578f;
+			// A velocity of (0, 1) faces 90 degrees.
+			float angle = Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg;
 			this.transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 		}
 	}

@@ -270,7 +270,7 @@ namespace UnityEngine
     {
         public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
-        public const float Rad2Deg = 180f / MathF.PI;
+        public const float Rad2Deg = 57.29578f;
 
         public static float Abs(float f) => MathF.Abs(f);
         public static float Asin(float f) => MathF.Asin(f);
