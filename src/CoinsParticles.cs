@@ -8,10 +8,6 @@ public class CoinsParticles : MonoBehaviour
 
     int m_playSoundLeft;
 
-    public CoinsParticles()
-    {
-    }
-
     public void Awake()
     {
         GameController.OnMoneyIncome += OnMoneyChange;

@@ -7,10 +7,6 @@ public class DiamondsParticles : MonoBehaviour
     ParticleSystem m_particleSystem;
     ParticleSystem.Burst[] m_bursts;
 
-    public DiamondsParticles()
-    {
-    }
-
     public void Awake()
     {
         // The handler stays subscribed until this component is destroyed.

@@ -7,10 +7,6 @@ public class EditModeButtons : MonoBehaviour
     public Button WorkshopButton;
     public Button DoneEditModeButton;
 
-    public EditModeButtons()
-    {
-    }
-
     public void Awake()
     {
         // The current state is applied at once, because the handler only reacts to later changes.

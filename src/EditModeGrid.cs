@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class EditModeGrid : MonoBehaviour
 {
-    public EditModeGrid()
-    {
-    }
-
     void Awake()
     {
         // The object may hide itself here and still receive the event to show itself again.

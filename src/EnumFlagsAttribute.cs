@@ -4,5 +4,4 @@ using UnityEngine;
 /// </summary>
 public class EnumFlagsAttribute : PropertyAttribute
 {
-	public EnumFlagsAttribute() { }
 }

@@ -17,10 +17,6 @@ public class ExchangeDiamondsPopupMenu : MenuBehaviour
     [SerializeField]
     Text m_diamondsText;
 
-    public ExchangeDiamondsPopupMenu()
-    {
-    }
-
     public void Set(int MoneyAmount, System.Action<bool> OnClose = null)
     {
         m_onClose = OnClose;

@@ -6,10 +6,6 @@ public class GearsParticles : MonoBehaviour
     ParticleSystem m_particleSystem;
     ParticleSystem.Burst[] m_bursts;
 
-    public GearsParticles()
-    {
-    }
-
     public void Awake()
     {
         GameController.OnGearsCountChange += OnGearsCountChange;

@@ -59,7 +59,7 @@ public class LaserWeapon : RangedWeapon
 			// Limited to 10 units and the Ragdoll and Default layers. On a miss the line keeps its
 			// previous endpoints.
 			var hit = Physics2D.Raycast(ProjectileSource[0].transform.position, targetVector.normalized, 10, mask);
-			if (hit != false && hit.transform != null)
+			if (hit && hit.transform != null)
 			{
 				m_lineRenderer.SetPosition(0, ProjectileSource[0].transform.position);
 				m_lineRenderer.SetPosition(1, hit.point);

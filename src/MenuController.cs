@@ -65,13 +65,13 @@ public class MenuController : MonoBehaviourSingleton<MenuController>, IResetGame
     public void Open(string type)
     {
         var t = Type.GetType(type);
-        object methodObj = typeof(MenuController).GetMethod("Open", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).MakeGenericMethod(t).Invoke(this, new object[]{true});
+        typeof(MenuController).GetMethod("Open", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).MakeGenericMethod(t).Invoke(this, new object[]{true});
     }
 
     public void OpenWithoutCloseButton(string type)
     {
         var t = Type.GetType(type);
-        object methodObj = typeof(MenuController).GetMethod("Open", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).MakeGenericMethod(t).Invoke(this, new object[] { false });
+        typeof(MenuController).GetMethod("Open", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).MakeGenericMethod(t).Invoke(this, new object[] { false });
     }
 
     public static void CloseAll()

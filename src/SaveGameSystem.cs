@@ -142,15 +142,13 @@ public class SaveGameSystem
 
     static string CalculateHash(JObject j)
     {
-        string hash = string.Empty;
         // The stored hash is put back afterwards, so the caller's object is left as it was.
         var saveHash = j["Hash"].Value<string>();
         j["Hash"] = string.Empty;
-        var json = j.Root.ToString(Formatting.None);
         SHA256Managed crypt = new SHA256Managed();
         // The salt and device identifier are mixed in, so a save copied to another device fails
         // the check.
-        hash = System.Convert.ToBase64String(crypt.ComputeHash(Encoding.UTF8.GetBytes(j + "SAVE_HASH_SALT_PLACEHOLDER" + SystemInfo.deviceUniqueIdentifier)));
+        string hash = System.Convert.ToBase64String(crypt.ComputeHash(Encoding.UTF8.GetBytes(j + "SAVE_HASH_SALT_PLACEHOLDER" + SystemInfo.deviceUniqueIdentifier)));
         j["Hash"] = saveHash;
         return hash;
     }

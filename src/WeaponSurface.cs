@@ -10,9 +10,9 @@ public class WeaponSurface : MonoBehaviour
     public enum SurfaceType
     {
         Top = 1 << 0,
-        Bottom = 2 << 0,
-        Left = 4 << 0,
-        Right = 8 << 0
+        Bottom = 1 << 1,
+        Left = 1 << 2,
+        Right = 1 << 3
     }
 
     public SurfaceType Type;

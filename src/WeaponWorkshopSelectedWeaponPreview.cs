@@ -136,7 +136,7 @@ public class WeaponWorkshopSelectedWeaponPreview : MonoBehaviour {
         // The money check is repeated because this can run later from the exchange popup callback.
         if (element != null && MonoBehaviourSingleton<GameController>.Instance.Money >= WeaponWorkshopElement.SelectedElement.Weapon.Params.GetCombinePrice(element.Weapon.Params))
         {
-            MonoBehaviourSingleton<GameController>.Instance.Money -= (int)WeaponWorkshopElement.SelectedElement.Weapon.Params.GetCombinePrice(element.Weapon.Params);
+            MonoBehaviourSingleton<GameController>.Instance.Money -= WeaponWorkshopElement.SelectedElement.Weapon.Params.GetCombinePrice(element.Weapon.Params);
             MonoBehaviourSingleton<AudioController>.Instance.PlaySound("CombineWeapon");
             OnCombinePS.Play();
 
